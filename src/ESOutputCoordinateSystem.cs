@@ -17,7 +17,7 @@ namespace MG4ArcGIS
         /// <summary>
         /// Spatial reference.
         /// </summary>
-        private ISpatialReference _spatialReference;
+        private ESRI.ArcGIS.Geometry.ISpatialReference _spatialReference;
 
         /// <summary>
         /// Initializes an instance of the ESOutputCoordinateSystem class.
@@ -34,7 +34,7 @@ namespace MG4ArcGIS
         /// <summary>
         /// Spatial reference.
         /// </summary>
-        public ISpatialReference SpatialReference
+        public ESRI.ArcGIS.Geometry.ISpatialReference SpatialReference
         {
             get { return _spatialReference; }
         }
@@ -44,9 +44,9 @@ namespace MG4ArcGIS
         /// </summary>
         /// <param name="gpValue">GP value.</param>
         /// <returns>Spatial reference.</returns>
-        private ISpatialReference GetSpatialReference(IGPValue gpValue)
+        private ESRI.ArcGIS.Geometry.ISpatialReference GetSpatialReference(IGPValue gpValue)
         {
-            ISpatialReference spatialReference;
+            ESRI.ArcGIS.Geometry.ISpatialReference spatialReference;
             // The environment value must be a coordinate system; otherwise the cast gives null and
             // reading SpatialReference throws.
             IGPCoordinateSystem gpCoordinateSystem = gpValue as IGPCoordinateSystem;

@@ -8,6 +8,7 @@ namespace MG4ArcGIS
         /// <summary>
         /// Values rise with severity, so they can be compared by order.
         /// </summary>
+        Info = -1,
         Warn = 0,
         Error = 1,
         Fatal = 2,

@@ -19,7 +19,7 @@ namespace MG4ArcGIS
         /// <summary>
         /// Spatial reference.
         /// </summary>
-        private ISpatialReference _spatialReference;
+        private ESRI.ArcGIS.Geometry.ISpatialReference _spatialReference;
 
         /// <summary>
         /// Initializes an instance of the GPInputCoordinateSystem class.
@@ -65,7 +65,7 @@ namespace MG4ArcGIS
         /// <summary>
         /// Spatial reference.
         /// </summary>
-        public ISpatialReference SpatialReference
+        public ESRI.ArcGIS.Geometry.ISpatialReference SpatialReference
         {
             get { return _spatialReference; }
         }
@@ -75,10 +75,10 @@ namespace MG4ArcGIS
         /// </summary>
         /// <param name="gpValue">GP value.</param>
         /// <returns>Spatial reference.</returns>
-        private ISpatialReference GetSpatialReference(IGPValue gpValue, IInputFile firstInput)
+        private ESRI.ArcGIS.Geometry.ISpatialReference GetSpatialReference(IGPValue gpValue, IInputFile firstInput)
         {
    
-            ISpatialReference spatialReference;
+            ESRI.ArcGIS.Geometry.ISpatialReference spatialReference;
 
 
             IGPSpatialReference gpSpatialReference = gpValue as IGPSpatialReference;
@@ -132,9 +132,9 @@ namespace MG4ArcGIS
         /// Get unknown spatial reference.
         /// </summary>
         /// <returns>Spatial reference.</returns>
-        private ISpatialReference GetUnknownSpatialReference()
+        private ESRI.ArcGIS.Geometry.ISpatialReference GetUnknownSpatialReference()
         {
-            ISpatialReference spatialReference;
+            ESRI.ArcGIS.Geometry.ISpatialReference spatialReference;
             IUnknownCoordinateSystem unknownCoordinateSystem = new UnknownCoordinateSystemClass();
         
             spatialReference = unknownCoordinateSystem;

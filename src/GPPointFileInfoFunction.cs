@@ -142,6 +142,17 @@ namespace MG4ArcGIS
              // whether the run succeeds or not, unless an exception escapes.
              licenseManager.Initialize();
 
+             ExecuteLicensed(_parameterValueArray, _trackCancel, _gpEnvironmentManager, _gpMessages);
+
+            licenseManager.Shutdown();
+        }
+
+        /// <summary>
+        /// The work that Execute does once licensed: one feature per input file in the output
+        /// feature class, then the smallest average point spacing as the derived output.
+        /// </summary>
+        internal void ExecuteLicensed(IArray _parameterValueArray, ESRI.ArcGIS.esriSystem.ITrackCancel _trackCancel, ESRI.ArcGIS.Geoprocessing.IGPEnvironmentManager _gpEnvironmentManager, ESRI.ArcGIS.Geodatabase.IGPMessages _gpMessages)
+        {
              IGPMessage gpMessage = _gpMessages as IGPMessage;
 
              // If a message is already an error, nothing is processed, but Shutdown still runs.
@@ -245,8 +256,6 @@ namespace MG4ArcGIS
                     gpMessages.AddError(e.Message);
                 }
             }
-
-            licenseManager.Shutdown();
         }
     }
 }

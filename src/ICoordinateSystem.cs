@@ -16,4 +16,18 @@ namespace MG4ArcGIS
             get;
         }
     }
+
+    /// <summary>
+    /// Defines methods for retrieving a Geoprocessor (GP) Tool's output coordinate system environment setting value.
+    /// </summary>
+    public interface IESOutputCoordinateSystem : ICoordinateSystem
+    {
+    }
+
+    /// <summary>
+    /// Defines methods for retrieving a Geoprocessor (GP) Tool's input coordinate system parameter value.
+    /// </summary>
+    public interface IGPInputCoordinateSystem : ICoordinateSystem
+    {
+    }
   }

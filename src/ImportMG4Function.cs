@@ -235,7 +235,7 @@ namespace MG4ArcGIS
         /// for updated values, then the standard checks of types, domains and required values, and
         /// finally UpdateMessages on their result.
         /// </summary>
-        public IGPMessages Validate(IArray paramvalues, bool updateValues, IGPEnvironmentManager envMgr)
+        public ESRI.ArcGIS.Geodatabase.IGPMessages Validate(IArray paramvalues, bool updateValues, ESRI.ArcGIS.Geoprocessing.IGPEnvironmentManager envMgr)
         {
             if (m_Parameters == null)
                 m_Parameters = this.ParameterInfo;
@@ -244,13 +244,13 @@ namespace MG4ArcGIS
                 UpdateParameters(paramvalues, envMgr);
 
             // The true argument asks the base validation to also check the output parameter.
-            IGPMessages messages = m_GPUtilities.InternalValidate(m_Parameters, paramvalues, updateValues, true, envMgr);  //base validate
+            ESRI.ArcGIS.Geodatabase.IGPMessages messages = m_GPUtilities.InternalValidate(m_Parameters, paramvalues, updateValues, true, envMgr);  //base validate
 
             UpdateMessages(paramvalues, envMgr, messages);
             return messages;
         }
 
-        public void UpdateParameters(IArray paramvalues, IGPEnvironmentManager pEnvMgr)
+        public void UpdateParameters(IArray paramvalues, ESRI.ArcGIS.Geoprocessing.IGPEnvironmentManager pEnvMgr)
         {
            
         }
@@ -260,13 +260,96 @@ namespace MG4ArcGIS
         /// Casts the messages collection to IGPMessage and reads its error flag; the result is not
         /// used to add or change any message.
         /// </summary>
-        public void UpdateMessages(IArray paramvalues, IGPEnvironmentManager pEnvMgr, IGPMessages Messages)
+        public void UpdateMessages(IArray paramvalues, ESRI.ArcGIS.Geoprocessing.IGPEnvironmentManager pEnvMgr, ESRI.ArcGIS.Geodatabase.IGPMessages Messages)
         {
 
             IGPMessage pMessage = Messages as IGPMessage;
 
             Boolean bIsError = pMessage.IsError();
         }
+        /// <summary>
+        /// Imports each input file, in order, into one output multipoint feature class: a feature
+        /// per tile that holds a point, with its point count. A GPException for one file is logged
+        /// and the next file goes on; any other exception ends the run with an error message.
+        /// </summary>
+        public void Execute(IArray paramvalues, ESRI.ArcGIS.esriSystem.ITrackCancel trackcancel, ESRI.ArcGIS.Geoprocessing.IGPEnvironmentManager envMgr, ESRI.ArcGIS.Geodatabase.IGPMessages message)
+        {
+            IGPMessages gpMessages = new GPMessages(message);
+
+            try
+            {
+                ITrackCancel trackCancel = new TrackCancel(trackcancel);
+
+                IGPMultiValue inputFiles = m_GPUtilities.UnpackGPValue(paramvalues.get_Element(0)) as IGPMultiValue;
+                IDataElement outputFeatureClass = m_GPUtilities.UnpackGPValue(paramvalues.get_Element(1)) as IDataElement;
+                IGPDouble spacing = m_GPUtilities.UnpackGPValue(paramvalues.get_Element(2)) as IGPDouble;
+                IGPMultiValue classCodes = m_GPUtilities.UnpackGPValue(paramvalues.get_Element(3)) as IGPMultiValue;
+                IGPMultiValue returnValues = m_GPUtilities.UnpackGPValue(paramvalues.get_Element(4)) as IGPMultiValue;
+                IGPCoordinateSystem coordinateSystem = m_GPUtilities.UnpackGPValue(paramvalues.get_Element(5)) as IGPCoordinateSystem;
+
+                // The output is created once, and the multipoints of every file go into it; an
+                // empty coordinate system gives a null spatial reference.
+                IFeatureClassName featureClassName = m_GPUtilities.CreateFeatureClassName(outputFeatureClass.CatalogPath) as IFeatureClassName;
+                IFeatureClass outFeatureClass = LidarMultiPointBuilder.CreateFeatureClassFromFCName(outputFeatureClass.Name, featureClassName, coordinateSystem.SpatialReference);
+                int pointCountIndex = outFeatureClass.Fields.FindField("PointCount");
+
+                // An input that names a folder stands for the MrSID files in it.
+                List<string> files = new List<string>();
+                for (int i = 0; i < inputFiles.Count; i++)
+                {
+                    string input = inputFiles.get_Value(i).GetAsText();
+                    if (Directory.Exists(input))
+                        GetFilesFromFolder(input, ref files);
+                    else
+                        files.Add(input);
+                }
+
+                foreach (string file in files)
+                {
+                    // Cancelling stops before the next file; the files already imported stay.
+                    if (trackCancel.IsCancelPressed)
+                    {
+                        trackCancel.Cancel();
+                        break;
+                    }
+
+                    try
+                    {
+                        LidarMultiPointBuilder builder = new LidarMultiPointBuilder(file, outFeatureClass, spacing.Value, classCodes, returnValues, true);
+                        IFeatureCursor featureCursor = outFeatureClass.Insert(true);
+                        long pointsWritten = 0;
+                        ESRI.ArcGIS.Geometry.MultipointClass multipoint;
+                        while ((multipoint = builder.GetNextMultipointClass()) != null)
+                        {
+                            // A tile whose points were all filtered out adds no feature.
+                            if (multipoint.PointCount == 0)
+                                continue;
+                            IFeatureBuffer featureBuffer = outFeatureClass.CreateFeatureBuffer();
+                            featureBuffer.Shape = multipoint;
+                            featureBuffer.set_Value(pointCountIndex, multipoint.PointCount);
+                            featureCursor.InsertFeature(featureBuffer);
+                            pointsWritten += multipoint.PointCount;
+                        }
+                        featureCursor.Flush();
+
+                        gpMessages.AddInfo("Imported: " + Path.GetFileName(file) + " [" + builder.PointsRead + " points read, " + pointsWritten + " points written]");
+                    }
+                    catch (GPException e)
+                    {
+                        e.LogException(gpMessages);
+                    }
+                }
+            }
+            catch (GPException e)
+            {
+                e.LogException(gpMessages);
+            }
+            catch (System.Exception e)
+            {
+                gpMessages.AddError(e.Message);
+            }
+        }
+
         /// <summary>
         /// Gets a list of MrSID files in a specified folder.
         /// </summary>

@@ -95,21 +95,22 @@ namespace MG4ArcGIS
             if (_returnstrings != null && _returnstrings.Count > 0 && !_returnstrings.get_Value(0).GetAsText().Equals("ANY_RETURNS"))
             {
                 ReturnNumsOI = new int[_returnstrings.Count];
+                int numeric = 0;
                 for (int i = 0; i < _returnstrings.Count; i++)
                 {
                     IGPValue pValue = _returnstrings.get_Value(i);
                     string sret = pValue.GetAsText();
                     int ret = 0;
                     if (int.TryParse(sret, out ret))
-                        ReturnNumsOI[i] = ret;
+                        ReturnNumsOI[numeric++] = ret;
                     else
                     {
-                        // A non-numeric entry asks for last returns; the array shrinks by one so
-                        // it holds only numeric codes, and the shrink happens at the slot about to
-                        // be left unused.
+                        // A non-numeric entry asks for last returns; the array shrinks by one for
+                        // it, so it ends holding just the numeric codes, written in order from its
+                        // start.
                         GetLastReturn = true;
                         int oldlen = ReturnNumsOI.Length;
-                        Array.Resize(ref ReturnNumsOI, oldlen - 1);
+                        System.Array.Resize(ref ReturnNumsOI, oldlen - 1);
                     }
                 }
             }
@@ -299,7 +300,7 @@ namespace MG4ArcGIS
             MG4EOF = (iRow == RowCount) ? true : false;
 
             if (numSelectedPts < MG4BufferSize)
-                Array.Resize(ref pPoints2, numSelectedPts);
+                System.Array.Resize(ref pPoints2, numSelectedPts);
             IGeometryBridge2 pGeomBridge = new GeometryEnvironmentClass();
             pGeomBridge.AddWKSPointZs(pPointCollection, ref pPoints2);
             TileCount++;
@@ -355,7 +356,7 @@ namespace MG4ArcGIS
             }
             // Null from here means the iterator is used up; callers stop on null.
             if (i == 0) return null; // nothing added this time
-            if (i < MaxPointsPerRow) Array.Resize(ref pPoints2, i);
+            if (i < MaxPointsPerRow) System.Array.Resize(ref pPoints2, i);
             IGeometryBridge2 pGeomBridge = new GeometryEnvironmentClass();
             pGeomBridge.AddWKSPointZs(pPointCollection, ref pPoints2);
             return _multipointClass;

@@ -59,13 +59,14 @@ namespace MG4ArcGIS
         }
 
         /// <summary>
-        /// The target reference is ignored. The envelope is in the file's own coordinates and
-        /// carries no spatial reference.
+        /// The envelope is in the file's own coordinates and carries the target reference, which
+        /// the caller gives as the one those coordinates are in.
         /// </summary>
         public IEnvelope GetDataExtent(ESRI.ArcGIS.Geometry.ISpatialReference pTargetSpatialReference)
         {
             IEnvelope env = new EnvelopeClass();
             env.PutCoords(bounds.x.min, bounds.y.min, bounds.x.max, bounds.y.max);
+            env.SpatialReference = pTargetSpatialReference;
             env.ZMax = bounds.z.max;
             env.ZMin = bounds.z.min;
             return env;
