@@ -34,12 +34,6 @@ namespace MG4ArcGISTests
             _environment.FindEnvironment(name).Value.SetAsText(text);
         }
 
-        private static List<IPoint> Footprint(IFeature row)
-        {
-            IPointCollection points = (IPointCollection)row.Shape;
-            return Enumerable.Range(0, points.PointCount).Select(points.get_Point).ToList();
-        }
-
         private class Licences : IAoInitialize
         {
             private readonly esriLicenseProductCode[] _available;
@@ -168,7 +162,7 @@ namespace MG4ArcGISTests
 
             IFeature row = Host.Rows(_folder + "/info").Single();
             Assert.Equal(500000.0, (double)Host.Field(row, "X_Min"));
-            Assert.All(Footprint(row), p =>
+            Assert.All(Host.Points(row), p =>
             {
                 Assert.InRange(p.X, -123.01, -122.99);
                 Assert.InRange(p.Y, 37.0, 37.1);
@@ -183,7 +177,7 @@ namespace MG4ArcGISTests
 
             Run(a, _folder + "/info");
 
-            Assert.All(Footprint(Host.Rows(_folder + "/info").Single()), p =>
+            Assert.All(Host.Points(Host.Rows(_folder + "/info").Single()), p =>
             {
                 Assert.InRange(p.X, 500000.0, 500400.0);
                 Assert.InRange(p.Y, 4100000.0, 4100400.0);

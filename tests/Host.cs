@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Geoprocessing;
 using Xunit;
 
@@ -82,6 +83,13 @@ namespace MG4ArcGISTests
             for (IFeature feature = cursor.NextFeature(); feature != null; feature = cursor.NextFeature())
                 rows.Add(feature);
             return rows;
+        }
+
+        /// <summary>The points of a row's shape.</summary>
+        public static List<IPoint> Points(IFeature row)
+        {
+            IPointCollection points = (IPointCollection)row.Shape;
+            return Enumerable.Range(0, points.PointCount).Select(points.get_Point).ToList();
         }
 
         public static object Field(IFeature feature, string name)

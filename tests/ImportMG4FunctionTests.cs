@@ -23,12 +23,6 @@ namespace MG4ArcGISTests
             return Host.Run(function, Host.Values(function, texts), environment, (values, messages) => function.Execute(values, trackCancel, environment, messages));
         }
 
-        private static List<IPoint> Points(IFeature row)
-        {
-            IPointCollection points = (IPointCollection)row.Shape;
-            return Enumerable.Range(0, points.PointCount).Select(points.get_Point).ToList();
-        }
-
         [Fact]
         public void ImportsTwoFilesIntoOneMultipointFeatureClassOneTileAFeature()
         {
@@ -48,9 +42,10 @@ namespace MG4ArcGISTests
             Assert.All(rows, row =>
             {
                 Assert.Equal(esriGeometryType.esriGeometryMultipoint, row.Shape.GeometryType);
-                Assert.NotEmpty(Points(row));
-                Assert.Equal(Points(row).Count, (int)Host.Field(row, "PointCount"));
-                Assert.Single(Points(row).Select(p => Math.Floor((p.X - 1000) / tileSide) + "," + Math.Floor((p.Y - 5000) / tileSide)).Distinct());
+                List<IPoint> points = Host.Points(row);
+                Assert.NotEmpty(points);
+                Assert.Equal(points.Count, (int)Host.Field(row, "PointCount"));
+                Assert.Single(points.Select(p => Math.Floor((p.X - 1000) / tileSide) + "," + Math.Floor((p.Y - 5000) / tileSide)).Distinct());
             });
         }
 
@@ -77,7 +72,7 @@ namespace MG4ArcGISTests
                 .Where(p => classCodes == "#" || codes.Contains(p[3].ToString(CultureInfo.InvariantCulture)))
                 .Where(p => wanted.Any(r => r == "ANY_RETURNS" || (r == "LAST_RETURNS" ? p[4] == p[5] : r == p[4].ToString(CultureInfo.InvariantCulture))))
                 .Select(p => p[2]);
-            Assert.Equal(kept.OrderBy(z => z), Host.Rows(_folder + "/filtered").SelectMany(Points).Select(p => p.Z).OrderBy(z => z));
+            Assert.Equal(kept.OrderBy(z => z), Host.Rows(_folder + "/filtered").SelectMany(Host.Points).Select(p => p.Z).OrderBy(z => z));
         }
 
         [Fact]

@@ -366,6 +366,7 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         private readonly Workspace _workspace;
         private readonly string _shapeFieldName;
+        private readonly int _objectIdField;
         private int _lastObjectId;
         internal readonly List<Feature> Rows = new List<Feature>();
 
@@ -375,6 +376,7 @@ namespace ESRI.ArcGIS.Geodatabase
             Name = name;
             Fields = fields;
             _shapeFieldName = shapeFieldName;
+            _objectIdField = Enumerable.Range(0, fields.FieldCount).FirstOrDefault(i => fields.get_Field(i).Type == esriFieldType.esriFieldTypeOID);
         }
 
         public string Name { get; private set; }
@@ -402,8 +404,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         internal void Commit(Feature feature)
         {
-            int objectIdField = Enumerable.Range(0, Fields.FieldCount).FirstOrDefault(i => Fields.get_Field(i).Type == esriFieldType.esriFieldTypeOID);
-            feature.Values[objectIdField] = ++_lastObjectId;
+            feature.Values[_objectIdField] = ++_lastObjectId;
             Rows.Add(feature);
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the GIS host's object model, namespace ESRI.ArcGIS.Geoprocessing: parameters,
 // utilities, the environment manager and the function framework. Not the host; see README.md.
 using System.Collections.Generic;
+using System.Linq;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
@@ -126,11 +127,9 @@ namespace ESRI.ArcGIS.Geoprocessing
             if (value.IsEmpty())
                 return parameter.ParameterType == esriGPParameterType.esriGPParameterTypeRequired ? parameter.DisplayName + ": Value is required." : null;
             IGPMultiValue multiValue = value as IGPMultiValue;
-            List<IGPValue> members = new List<IGPValue>();
-            for (int i = 0; multiValue != null && i < multiValue.Count; i++)
-                members.Add(multiValue.get_Value(i));
-            if (multiValue == null)
-                members.Add(value);
+            List<IGPValue> members = multiValue == null
+                ? new List<IGPValue> { value }
+                : Enumerable.Range(0, multiValue.Count).Select(multiValue.get_Value).ToList();
             IGPValue outside = members.Find(m => parameter.Domain != null && !parameter.Domain.MemberOf(m));
             return outside == null ? null : parameter.DisplayName + ": " + outside.GetAsText() + " is not a valid value.";
         }
