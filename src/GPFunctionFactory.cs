@@ -69,6 +69,7 @@ namespace MG4ArcGIS
             if (adkKey != null)
             {
                 helpFile = adkKey.GetValue("HelpFilePath") as String;
+                adkKey.Close();
             }
             return helpFile;
         }

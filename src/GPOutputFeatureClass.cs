@@ -60,16 +60,20 @@ namespace MG4ArcGIS
             }
             else
             {
-                // A non-recycling cursor is passed to DataStatistics, which walks every row once
-                // to compute the minimum.
-                IFeatureCursor featureCursor = _featureClass.Search(null, false);
-                ICursor cursor = featureCursor as ICursor;
-                IDataStatistics dataStatistics = new DataStatisticsClass();
-                // This must match the field name added in GetFieldsDictionary exactly.
-                dataStatistics.Field = "Pt_Spacing"; // Constant, not field expression
-                dataStatistics.Cursor = cursor;
-                IStatisticsResults statisticsResults = dataStatistics.Statistics;
-                minAvgPtSpc = statisticsResults.Minimum;
+                using (ESRI.ArcGIS.ADF.ComReleaser comReleaser = new ESRI.ArcGIS.ADF.ComReleaser())
+                {
+                    // A non-recycling cursor is passed to DataStatistics, which walks every row once
+                    // to compute the minimum; it is released once the statistics are read.
+                    IFeatureCursor featureCursor = _featureClass.Search(null, false);
+                    comReleaser.ManageLifetime(featureCursor);
+                    ICursor cursor = featureCursor as ICursor;
+                    IDataStatistics dataStatistics = new DataStatisticsClass();
+                    // This must match the field name added in GetFieldsDictionary exactly.
+                    dataStatistics.Field = "Pt_Spacing"; // Constant, not field expression
+                    dataStatistics.Cursor = cursor;
+                    IStatisticsResults statisticsResults = dataStatistics.Statistics;
+                    minAvgPtSpc = statisticsResults.Minimum;
+                }
             }
             return minAvgPtSpc;
         }
@@ -314,8 +318,8 @@ namespace MG4ArcGIS
 
         private bool IsShapeField(IField field)
         {
-            // The comparison is case-sensitive and matches only this exact name.
-            return field.Name == "SHAPE"; // Constant, not field expression
+            // The comparison ignores case, so "Shape" matches too.
+            return string.Equals(field.Name, "SHAPE", StringComparison.OrdinalIgnoreCase); // Constant, not field expression
         }
 
         /// <exception cref="GPException"></exception>
@@ -495,11 +499,9 @@ namespace MG4ArcGIS
             IFeatureWorkspace featureWorkspace = workspace as IFeatureWorkspace;
             try
             {
-                // This branch passes the raw fields, null class IDs and an empty config keyword,
-                // so fixedFields and esConfigKeyword only appear in the error message.
-                featureClass = featureWorkspace.CreateFeatureClass(featureClassNameAsText, fields,
-                    null, null,
-                    featureType, featureClassDescription.ShapeFieldName, "");
+                featureClass = featureWorkspace.CreateFeatureClass(featureClassNameAsText, fixedFields,
+                    objectClassDescription.InstanceCLSID, objectClassDescription.ClassExtensionCLSID,
+                    featureType, featureClassDescription.ShapeFieldName, esConfigKeyword.Value);
             }
             catch (COMException comException)
             {

@@ -159,6 +159,7 @@ namespace MG4ArcGIS
              if (!gpMessage.IsError()) {
 
                 IGPMessages gpMessages = new GPMessages(_gpMessages);
+                IOutputFeatureCursor outputFeatureCursor = null;
 
                 try 
                 {
@@ -200,7 +201,7 @@ namespace MG4ArcGIS
                         inputSpatialReference, outputSpatialReference, outputHasZ, // geometryDef
                         esOverwriteOutput, esConfigKeyword, esScratchWorkspace, esSpatialGrid1, esSpatialGrid2, esSpatialGrid3);
 
-                    IOutputFeatureCursor outputFeatureCursor = new OutputFeatureCursor(gpOutputFeatureClass);
+                    outputFeatureCursor = new OutputFeatureCursor(gpOutputFeatureClass);
 
                     IESExtent esExtent = new ESExtent(gpEnvironmentManager);
 
@@ -216,7 +217,7 @@ namespace MG4ArcGIS
 
                         // A GPException for one file is logged and the loop goes on, so one bad
                         // file does not stop the rest. Other exceptions end the whole run at the
-                        // outer catch.
+                        // outer catch, and the cursor is still disposed in the finally.
                         try 
                         {
                             inputFile = new InputFile(inputFileArray, i);
@@ -243,6 +244,7 @@ namespace MG4ArcGIS
                     // Flush has to come before Dispose so that any buffered inserts get written.
                     outputFeatureCursor.Flush();
                     outputFeatureCursor.Dispose();
+                    outputFeatureCursor = null;
 
                     // Read after all inserts, so the value covers every file that was processed.
                     GPOutputMinAvgPtSpc.SetMinAvgPtSpc(parameterValueArray, gpOutputFeatureClass);
@@ -254,6 +256,11 @@ namespace MG4ArcGIS
                 catch (System.Exception e) 
                 {
                     gpMessages.AddError(e.Message);
+                }
+                finally
+                {
+                    if (outputFeatureCursor != null)
+                        outputFeatureCursor.Dispose();
                 }
             }
         }

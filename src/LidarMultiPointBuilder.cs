@@ -150,10 +150,10 @@ namespace MG4ArcGIS
                // Set up tiling
                 TileSide = averagepointspacing * Math.Sqrt(NominalTileCapacity);
                 Bounds srcbnd = ((PointSource)MG4Reader).getBounds();
-                // Ceiling makes the grid cover the whole extent; a zero-length extent gives zero
-                // rows or columns.
-                RowCount    = (int)Math.Ceiling(srcbnd.y.length() / TileSide);
-                ColumnCount = (int)Math.Ceiling(srcbnd.x.length() / TileSide);
+                // Ceiling makes the grid cover the whole extent; a zero-length extent still gets
+                // one row or column.
+                RowCount    = Math.Max(1, (int)Math.Ceiling(srcbnd.y.length() / TileSide));
+                ColumnCount = Math.Max(1, (int)Math.Ceiling(srcbnd.x.length() / TileSide));
                 // Starts as a zero-size box at the lower-left corner; GetNext_Disjoint shifts it
                 // one tile at a time from there.
                 TileBounds = new Bounds(srcbnd.x.min, srcbnd.x.min, srcbnd.y.min, srcbnd.y.min, Bounds.Huge.z.min, Bounds.Huge.z.max);
@@ -252,9 +252,9 @@ namespace MG4ArcGIS
             MG4PointData = new PointData();
             PointData probe = new PointData();
             MG4PointInterator = ((PointSource)MG4Reader).createIterator(TileBounds, 1.0, MG4PointInfo, null);
-            MG4PointData.init(MG4PointInfo, 16384);
+            MG4PointData.init(MG4PointInfo, 2 * NominalTileCapacity);
             probe.init(MG4PointInfo, 4096);
-            // A single read of up to 16384 points makes up the whole tile.
+            // A single read of up to twice the nominal tile capacity makes up the whole tile.
             MG4BufferSize = MG4PointInterator.getNextPoints(MG4PointData);
 
             // check that we won't have truncated tile
@@ -382,9 +382,7 @@ namespace MG4ArcGIS
                 pFWS = pWS as IFeatureWorkspace;
                 pFieldChecker.ValidateWorkspace = pFWS as IWorkspace;
                 pFieldChecker.Validate(pFields, out pEnumFieldError, out pValidatedFields);
-                // The unvalidated pFields are passed to CreateFeatureClass here, not
-                // pValidatedFields.
-                outFC = pFWS.CreateFeatureClass(OutputShapefileName, pFields, null, null, esriFeatureType.esriFTSimple, "Shape", "");
+                outFC = pFWS.CreateFeatureClass(OutputShapefileName, pValidatedFields, null, null, esriFeatureType.esriFTSimple, "Shape", "");
             }
             else
             {
@@ -394,7 +392,7 @@ namespace MG4ArcGIS
                 IFeatureDataset pFDS = obj as IFeatureDataset;
                 pFieldChecker.ValidateWorkspace = pFDS.Workspace;
                 pFieldChecker.Validate(pFields, out pEnumFieldError, out pValidatedFields);
-                outFC = pFDS.CreateFeatureClass(OutputShapefileName, pFields, null, null, esriFeatureType.esriFTSimple, "Shape", "");
+                outFC = pFDS.CreateFeatureClass(OutputShapefileName, pValidatedFields, null, null, esriFeatureType.esriFTSimple, "Shape", "");
             }
             
             return outFC;
@@ -415,7 +413,7 @@ namespace MG4ArcGIS
             for (int j = 0; j < pReqFields.FieldCount; j++)
             {
                 IField pField = pReqFields.get_Field(j);
-                if (pField.Name == "SHAPE")
+                if (string.Equals(pField.Name, "SHAPE", StringComparison.OrdinalIgnoreCase))
                 {
                     // Create a geometry definition (and spatial reference) for the feature class.
                     ESRI.ArcGIS.Geometry.ISpatialReference pSpatialReference = projcs;

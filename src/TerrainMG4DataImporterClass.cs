@@ -32,8 +32,8 @@ namespace MG4ArcGIS
         }
 
         /// <summary>
-        /// Each call replaces the reader but grows the bounds and adds to the count, so multiple
-        /// files accumulate into one extent and total.
+        /// Each call reads one file and disposes its reader, but grows the bounds and adds to the
+        /// count, so multiple files accumulate into one extent and total.
         /// </summary>
         public void AddFile(string fileName)
         {
@@ -41,6 +41,7 @@ namespace MG4ArcGIS
             MG4Reader.init(fileName);
             bounds.grow(((PointSource)MG4Reader).getBounds());
             pointcount += ((PointSource)MG4Reader).getNumPoints();
+            MG4Reader.Dispose();
         }
 
         public void AddFolder(string folderName, string fileExtension, bool bRecursive)

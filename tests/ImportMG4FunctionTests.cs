@@ -8,6 +8,7 @@ using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Geoprocessing;
 using Xunit;
 using ImportMG4Function = MG4ArcGIS.ImportMG4Function;
+using LidarMultiPointBuilder = MG4ArcGIS.LidarMultiPointBuilder;
 
 namespace MG4ArcGISTests
 {
@@ -87,14 +88,35 @@ namespace MG4ArcGISTests
             Assert.Equal(16, Host.Rows(_folder + "/classes").Sum(r => (int)Host.Field(r, "PointCount")));
         }
 
-        [Fact]
-        public void ATileOfMoreThan16384PointsIsAnError()
+        [Theory]
+        [InlineData(200, false)]
+        [InlineData(317, true)]
+        public void ATileTakesItsNominalPointsAndMoreThanTwiceThatIsAnError(int side, bool tooMany)
         {
-            string dense = Host.WritePoints(_folder, "dense.sid", "X Y Z", Host.Grid(0, 0, 130, 130, 0.01));
+            // At spacing 1 a tile's side is about 223.6, so each grid lies in one tile: 40000 or 100489 points.
+            string dense = Host.WritePoints(_folder, "dense.sid", "X Y Z", Host.Grid(0, 0, side, side, 0.5));
 
             GPMessagesClass messages = Import(null, dense, _folder + "/dense", "1");
 
-            Assert.Contains(Host.Texts(messages, esriGPMessageType.esriGPMessageTypeError), m => m.Contains("has too many points and can not be added"));
+            Assert.Equal(tooMany, Host.Texts(messages, esriGPMessageType.esriGPMessageTypeError).Any(m => m.Contains("has too many points and can not be added")));
+            Assert.Equal(tooMany ? 0 : side * side, Host.Rows(_folder + "/dense").Sum(r => (int)Host.Field(r, "PointCount")));
+        }
+
+        [Theory]
+        [InlineData(0.0, 1.0)]
+        [InlineData(1.0, 0.0)]
+        public void PointsOnOneLineMakeOneRowOrColumnOfTilesAndEnd(double dx, double dy)
+        {
+            string line = Host.WritePoints(_folder, "line.sid", "X Y Z", Enumerable.Range(0, 1000).Select(i => new[] { 10 + dx * i, 20 + dy * i, 1.0 }));
+            LidarMultiPointBuilder builder = new LidarMultiPointBuilder(line, null, 1, null, null, true);
+
+            // 999 units at a tile side of about 223.6 make five tiles; the cap stops a builder that never ends.
+            List<int> counts = new List<int>();
+            for (IPointCollection tile; counts.Count < 100 && (tile = builder.GetNextMultipointClass()) != null; )
+                counts.Add(tile.PointCount);
+
+            Assert.Equal(5, counts.Count);
+            Assert.Equal(1000, counts.Sum());
         }
 
         [Fact]

@@ -178,12 +178,12 @@ namespace ESRI.ArcGIS.Geodatabase
         string ShapeFieldName { get; }
     }
 
-    /// <summary>The required fields of a simple feature class: OBJECTID and SHAPE.</summary>
+    /// <summary>The required fields of a simple feature class: OBJECTID and Shape.</summary>
     public class FeatureClassDescriptionClass : IFeatureClassDescription, IObjectClassDescription
     {
         public string ShapeFieldName
         {
-            get { return "SHAPE"; }
+            get { return "Shape"; }
         }
 
         public IFields RequiredFields
@@ -471,7 +471,9 @@ namespace ESRI.ArcGIS.Geodatabase
                     if (value is string) return value;
                     break;
                 default:
-                    if (value is IGeometry) return value;
+                    // A shape must be of the type that the field's geometry definition names.
+                    IGeometry geometry = value as IGeometry;
+                    if (geometry != null && geometry.GeometryType == ((GeometryDefClass)((FieldClass)field).GeometryDef).GeometryType) return value;
                     break;
             }
             throw new COMException("Field " + field.Name + " can't hold the value " + value + ".");

@@ -188,7 +188,7 @@ namespace LizardTech.LidarSDK
     }
 
     /// <summary>Reads a stand-in point file.</summary>
-    public class MG4PointReader : PointSource
+    public class MG4PointReader : PointSource, IDisposable
     {
         internal List<double[]> Points = new List<double[]>();
         private string[] _channels = new string[0];
@@ -247,6 +247,12 @@ namespace LizardTech.LidarSDK
             Bounds copy = new Bounds();
             copy.grow(_bounds);
             return copy;
+        }
+
+        /// <summary>Lets go of the points read.</summary>
+        public void Dispose()
+        {
+            Points.Clear();
         }
 
         /// <summary>The WKT line's text, or null when the file has none.</summary>
