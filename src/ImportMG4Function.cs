@@ -316,21 +316,26 @@ namespace MG4ArcGIS
                     try
                     {
                         LidarMultiPointBuilder builder = new LidarMultiPointBuilder(file, outFeatureClass, spacing.Value, classCodes, returnValues, true);
-                        IFeatureCursor featureCursor = outFeatureClass.Insert(true);
                         long pointsWritten = 0;
-                        ESRI.ArcGIS.Geometry.MultipointClass multipoint;
-                        while ((multipoint = builder.GetNextMultipointClass()) != null)
+                        // The insert cursor is released after each file, even when the file fails.
+                        using (ESRI.ArcGIS.ADF.ComReleaser comReleaser = new ESRI.ArcGIS.ADF.ComReleaser())
                         {
-                            // A tile whose points were all filtered out adds no feature.
-                            if (multipoint.PointCount == 0)
-                                continue;
-                            IFeatureBuffer featureBuffer = outFeatureClass.CreateFeatureBuffer();
-                            featureBuffer.Shape = multipoint;
-                            featureBuffer.set_Value(pointCountIndex, multipoint.PointCount);
-                            featureCursor.InsertFeature(featureBuffer);
-                            pointsWritten += multipoint.PointCount;
+                            IFeatureCursor featureCursor = outFeatureClass.Insert(true);
+                            comReleaser.ManageLifetime(featureCursor);
+                            ESRI.ArcGIS.Geometry.MultipointClass multipoint;
+                            while ((multipoint = builder.GetNextMultipointClass()) != null)
+                            {
+                                // A tile whose points were all filtered out adds no feature.
+                                if (multipoint.PointCount == 0)
+                                    continue;
+                                IFeatureBuffer featureBuffer = outFeatureClass.CreateFeatureBuffer();
+                                featureBuffer.Shape = multipoint;
+                                featureBuffer.set_Value(pointCountIndex, multipoint.PointCount);
+                                featureCursor.InsertFeature(featureBuffer);
+                                pointsWritten += multipoint.PointCount;
+                            }
+                            featureCursor.Flush();
                         }
-                        featureCursor.Flush();
 
                         gpMessages.AddInfo("Imported: " + Path.GetFileName(file) + " [" + builder.PointsRead + " points read, " + pointsWritten + " points written]");
                     }
