@@ -99,10 +99,10 @@ namespace MG4ArcGIS
         {
             get
             {
-                UID uID = new UIDClass();
+                UID uid = new UIDClass();
                 // The "B" format gives the braced GUID form that UID.Value expects.
-                uID.Value = GetType().GUID.ToString("B");
-                return uID;
+                uid.Value = GetType().GUID.ToString("B");
+                return uid;
             }
         }
 

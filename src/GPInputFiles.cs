@@ -104,13 +104,13 @@ namespace MG4ArcGIS
             Count = 0;
             while (Count < (inputFiles.Count))
             {
-                IGPValue gPValue = inputFiles.get_Value(Count);
+                IGPValue fileValue = inputFiles.get_Value(Count);
 
                 // Only file data elements are accepted; any other member type stops the read with
                 // an Error-level GPException.
-                if (gPValue.DataType.Name == "DEFile")
+                if (fileValue.DataType.Name == "DEFile")
                 {
-                    fileNames[Count] = gPValue.GetAsText();
+                    fileNames[Count] = fileValue.GetAsText();
                 }
                 else
                 {
@@ -118,7 +118,7 @@ namespace MG4ArcGIS
                         GPExceptionSeverity.Error,
                         "Invalid Input File. "
                         + ObjectToString.GetNewline() +
-                        "file: " + ObjectToString.GetToString(gPValue));
+                        "file: " + ObjectToString.GetToString(fileValue));
                 }
 
                 // Count ends equal to the number of files read; ValidateFileNames loops up to this

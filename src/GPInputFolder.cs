@@ -62,12 +62,12 @@ namespace MG4ArcGIS
         private string GetFolder(IGPValue gpValue)
         {
             string folder;
-            IDataElement iDataElement;
+            IDataElement dataElement;
             // The value is cast without a check; a value that is not a folder element leaves
-            // iDataElement null and the next line throws NullReferenceException.
-            IDEFolder iDEFolder = gpValue as IDEFolder;
-            iDataElement = iDEFolder as IDataElement;
-            folder = iDataElement.CatalogPath;
+            // dataElement null and the next line throws NullReferenceException.
+            IDEFolder ideFolder = gpValue as IDEFolder;
+            dataElement = ideFolder as IDataElement;
+            folder = dataElement.CatalogPath;
             return folder;
         }
 

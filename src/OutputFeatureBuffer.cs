@@ -92,9 +92,9 @@ namespace MG4ArcGIS
             {
                 terrainDataImporter.AddFile(inputFile.Path);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain XYZ Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain XYZ Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), comException);
             }
             return terrainDataImporter;
         }
@@ -109,9 +109,9 @@ namespace MG4ArcGIS
             {
                 terrainDataImporter.AddFile(inputFile.Path);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain GENERATE Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain GENERATE Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), comException);
             }
             return terrainDataImporter;
         }
@@ -127,9 +127,9 @@ namespace MG4ArcGIS
             {
                 terrainDataImporter.AddFile(inputFile.Path);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain LAS Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain LAS Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), comException);
             }
             return terrainDataImporter;
         }
@@ -150,9 +150,9 @@ namespace MG4ArcGIS
             {
                 terrainLasDataImporter.AddFile(inputFile.Path);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain LAS Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Add File To Terrain LAS Data Importer." + ObjectToString.GetNewline() + "inputFile: " + ObjectToString.GetToString(inputFile), comException);
             }
             return terrainDataImporter;
         }
@@ -167,9 +167,9 @@ namespace MG4ArcGIS
             {
                 return terrainDataImporter.GetPointCount();
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Get Point Count From Terrain Data Importer." + ObjectToString.GetNewline() + "terrainDataImporter: " + ObjectToString.GetToString(terrainDataImporter), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Get Point Count From Terrain Data Importer." + ObjectToString.GetNewline() + "terrainDataImporter: " + ObjectToString.GetToString(terrainDataImporter), comException);
             }
         }
 
@@ -184,9 +184,9 @@ namespace MG4ArcGIS
             {
                 envelope = terrainDataImporter.GetDataExtent(spatialReference);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Get Data Extent From Terrain Data Importer." + ObjectToString.GetNewline() + "terrainDataImporter: " + ObjectToString.GetToString(terrainDataImporter) + "spatialReference: " + ObjectToString.GetToString(spatialReference), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Get Data Extent From Terrain Data Importer." + ObjectToString.GetNewline() + "terrainDataImporter: " + ObjectToString.GetToString(terrainDataImporter) + "spatialReference: " + ObjectToString.GetToString(spatialReference), comException);
             }
             return envelope;
         }
@@ -215,19 +215,19 @@ namespace MG4ArcGIS
 
         private bool Intersect(IEnvelope envelopeA, IEnvelope envelopeB)
         {
-            bool boolean;
+            bool intersects;
             IRelationalOperator relationalOperatorA = envelopeA as IRelationalOperator;
             IGeometry geometryB = envelopeB;
 
             try
             {
-                boolean = !relationalOperatorA.Disjoint(geometryB);
+                intersects = !relationalOperatorA.Disjoint(geometryB);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Determine If Envelopes Intersect." + ObjectToString.GetNewline() + "envelopeA: " + ObjectToString.GetToString(envelopeA) + "envelopeB: " + ObjectToString.GetToString(envelopeB), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Determine If Envelopes Intersect." + ObjectToString.GetNewline() + "envelopeA: " + ObjectToString.GetToString(envelopeA) + "envelopeB: " + ObjectToString.GetToString(envelopeB), comException);
             }
-            return boolean;
+            return intersects;
         }
 
         private double GetXMin(IEnvelope envelope)
@@ -273,9 +273,9 @@ namespace MG4ArcGIS
                 {
                     geometry.Project(outputSpatialReference.SpatialReference);
                 }
-                catch (COMException cOMException)
+                catch (COMException comException)
                 {
-                    throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Project Geometry From Input Spatial Reference To Output Spatial Reference." + ObjectToString.GetNewline() + "geometry: " + ObjectToString.GetToString(geometry) + "inputSpatialReference: " + ObjectToString.GetToString(inputSpatialReference) + "outputSpatialReference: " + ObjectToString.GetToString(outputSpatialReference), cOMException);
+                    throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Project Geometry From Input Spatial Reference To Output Spatial Reference." + ObjectToString.GetNewline() + "geometry: " + ObjectToString.GetToString(geometry) + "inputSpatialReference: " + ObjectToString.GetToString(inputSpatialReference) + "outputSpatialReference: " + ObjectToString.GetToString(outputSpatialReference), comException);
                 }
             }
             return geometry;
@@ -313,9 +313,9 @@ namespace MG4ArcGIS
                 // envelope (ZMin equal to ZMax) is passed as is.
                 geometry = extrude.ExtrudeFromTo(envelope.ZMin, envelope.ZMax, geometry2D);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Extrude From Envelope Z Min To Envelope Z Max Using Base 2D Geometry." + ObjectToString.GetNewline() + "extrude: " + ObjectToString.GetToString(extrude) + "envelope.ZMin: " + ObjectToString.GetToString(envelope.ZMin) + "envelope.ZMax: " + ObjectToString.GetToString(envelope.ZMax) + "geometry2D: " + ObjectToString.GetToString(geometry2D), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Extrude From Envelope Z Min To Envelope Z Max Using Base 2D Geometry." + ObjectToString.GetNewline() + "extrude: " + ObjectToString.GetToString(extrude) + "envelope.ZMin: " + ObjectToString.GetToString(envelope.ZMin) + "envelope.ZMax: " + ObjectToString.GetToString(envelope.ZMax) + "geometry2D: " + ObjectToString.GetToString(geometry2D), comException);
             }
             return geometry;
         }
@@ -383,9 +383,9 @@ namespace MG4ArcGIS
                 // that class's schema.
                 featureBuffer = gpOutputFeatureClass.FeatureClass.CreateFeatureBuffer();
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Create Feature Buffer." + ObjectToString.GetNewline() + "gpOutputFeatureClass: " + ObjectToString.GetToString(gpOutputFeatureClass), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Create Feature Buffer." + ObjectToString.GetNewline() + "gpOutputFeatureClass: " + ObjectToString.GetToString(gpOutputFeatureClass), comException);
             }
 
             IFeature feature = featureBuffer as IFeature;
@@ -411,9 +411,9 @@ namespace MG4ArcGIS
             {
                 feature.Shape = geometry;
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Set Shape." + ObjectToString.GetNewline() + "feature: " + ObjectToString.GetToString(feature) + "geometry: " + ObjectToString.GetToString(geometry), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Set Shape." + ObjectToString.GetNewline() + "feature: " + ObjectToString.GetToString(feature) + "geometry: " + ObjectToString.GetToString(geometry), comException);
             }
         }
 
@@ -430,9 +430,9 @@ namespace MG4ArcGIS
             {
                 feature.set_Value(index, value);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Set Field." + ObjectToString.GetNewline() + "feature: " + ObjectToString.GetToString(feature) + "name: " + ObjectToString.GetToString(name) + "value: " + ObjectToString.GetToString(value), cOMException);
+                throw new GPException(GPExceptionSeverity.Warn, "Invalid Output Feature Buffer. Unable To Set Field." + ObjectToString.GetNewline() + "feature: " + ObjectToString.GetToString(feature) + "name: " + ObjectToString.GetToString(name) + "value: " + ObjectToString.GetToString(value), comException);
             }
         }
 

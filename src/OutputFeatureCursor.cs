@@ -40,9 +40,9 @@ namespace MG4ArcGIS
                 // Unlike per-file problems, insert failures are raised with Error severity.
                 _featureCursor.InsertFeature(outputFeatureBuffer.FeatureBuffer);
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Error, "Unable To Insert Output Feature Buffer Via Feature Cursor." + ObjectToString.GetNewline() + "_featureCursor: " + ObjectToString.GetToString(_featureCursor) + "outputFeatureBuffer: " + ObjectToString.GetToString(outputFeatureBuffer), cOMException);
+                throw new GPException(GPExceptionSeverity.Error, "Unable To Insert Output Feature Buffer Via Feature Cursor." + ObjectToString.GetNewline() + "_featureCursor: " + ObjectToString.GetToString(_featureCursor) + "outputFeatureBuffer: " + ObjectToString.GetToString(outputFeatureBuffer), comException);
             }
         }
 
@@ -55,9 +55,9 @@ namespace MG4ArcGIS
             {
                 _featureCursor.Flush();
             }
-            catch (COMException cOMException)
+            catch (COMException comException)
             {
-                throw new GPException(GPExceptionSeverity.Error, "Unable To Flush Feature Cursor. _featureCursor: " + ObjectToString.GetToString(_featureCursor), cOMException);
+                throw new GPException(GPExceptionSeverity.Error, "Unable To Flush Feature Cursor. _featureCursor: " + ObjectToString.GetToString(_featureCursor), comException);
             }
         }
     }
