@@ -149,10 +149,10 @@ namespace MG4ArcGIS
             switch (name)
             {
                 case "MrSIDPointFileInfo":
-                    gpName = (IGPName)CreateGPFunctionNames((long)0);
+                    gpName = (IGPName)CreateGPFunctionNames(0);
                     break;
                 case "MrSIDImport":
-                    gpName = (IGPName)CreateGPFunctionNames((long)1);
+                    gpName = (IGPName)CreateGPFunctionNames(1);
                     break;
                 default:
                     throw new GPException(
@@ -174,8 +174,8 @@ namespace MG4ArcGIS
             // be handled in CreateGPFunctionNames.
             IEnumGPName enumGPName = new EnumGPNameClass();
             IArray arrayGPName = enumGPName as IArray;
-            arrayGPName.Add(CreateGPFunctionNames((long)0));
-            arrayGPName.Add(CreateGPFunctionNames((long)1));
+            arrayGPName.Add(CreateGPFunctionNames(0));
+            arrayGPName.Add(CreateGPFunctionNames(1));
             
 
             return enumGPName;

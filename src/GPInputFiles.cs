@@ -100,8 +100,6 @@ namespace MG4ArcGIS
             // An empty list gives an empty array and a Count of 0.
             string[] fileNames = new string[inputFiles.Count];
             Count = 0;
-
-            Count = 0;
             while (Count < (inputFiles.Count))
             {
                 IGPValue fileValue = inputFiles.get_Value(Count);

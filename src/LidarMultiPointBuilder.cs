@@ -441,20 +441,16 @@ namespace MG4ArcGIS
                     // A single grid with size 0 leaves the spatial index grid size to the
                     // geodatabase.
                     pGeomDefEdit.set_GridSize(0, 0.0);
-                    IField pNewField = pField;
-                    IFieldEdit pFieldEdit = pNewField as IFieldEdit;
+                    IFieldEdit pFieldEdit = pField as IFieldEdit;
                     pFieldEdit.GeometryDef_2 = pGeomDef;
-                    pField = pNewField;
                 }
                 pFieldsEdit.AddField(pField);
             }
-            IField xField = null;
             FieldClass fc = new FieldClass();
             fc.Type_2 = esriFieldType.esriFieldTypeInteger;
             fc.Name_2 = "PointCount";
-            xField = fc as IField;
-            pFieldsEdit.AddField(xField);
-            return(IFields)pFields;
+            pFieldsEdit.AddField(fc);
+            return pFields;
         }
         /// <summary>
         /// Total points in the source file, before filtering; 0 for LAS and -1 for an unknown
